@@ -162,6 +162,10 @@ namespace Quadri_Grasshopper_Connector
 
                             endPointEval = middlePoint.Value;                                   // Sets end point for distance evaluation if exact value is not used for output point
                         }
+                        else                                                                    // Accounts for the first value in the list
+                        {
+                            tangetVector = GetTangetVector(inputAlignmentGeom[i].Value, inputAlignmentGeom[i+1].Value);
+                        }
                         
                     }
                     else
@@ -188,7 +192,7 @@ namespace Quadri_Grasshopper_Connector
                 // Chainage distance calculation needs chainage values along the line, not the input parameters...
                 double startChainage = startPoint.Key;
                 double distanceToNextChainage = inputChainage - startChainage;
-                double tangentLength = (tangetVector.X * tangetVector.X + tangetVector.Y * tangetVector.Y);
+                double tangentLength = Math.Sqrt(tangetVector.X * tangetVector.X + tangetVector.Y * tangetVector.Y);
                 double scalar = (distanceToNextChainage) / (tangentLength);
 
                 NDAPI_Point scaledTangent = new NDAPI_Point(scalar * tangetVector.X, scalar * tangetVector.Y, scalar * tangetVector.Z);
@@ -233,7 +237,7 @@ namespace Quadri_Grasshopper_Connector
             Vector3d v2 = line2.Direction;
             v2.Unitize();
 
-            Vector3d subtract = Vector3d.Subtract(v1, v2);
+            Vector3d subtract = Vector3d.Subtract(v2, v1);
             Vector3d divideBy_2 = new Vector3d(subtract.X / 2, subtract.Y / 2, subtract.Z / 2);
 
             return Vector3d.Add(v1, divideBy_2);

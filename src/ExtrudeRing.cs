@@ -15,7 +15,7 @@ namespace Quadri_Grasshopper_Connector
     /// </summary>
     public class ExtrudeRing
     {
-        public GlobalPlane GlobalPlane { get; set; }
+        public GlobalPlane GlobalPlane { get; set; } = new GlobalPlane(Coord.INVALID);
         public NDAPI_LineString LineString { get; private set; }
         public NDAPI_Circle Circle { get; private set; }
         public Rhino.Geometry.Circle RGCircle { get; private set; }

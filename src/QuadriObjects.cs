@@ -25,7 +25,8 @@ namespace Quadri_Grasshopper_Connector
         YZ,
         XZ,
         BASE,
-        TOP
+        TOP,
+        INVALID
     }
 
     /// <summary>

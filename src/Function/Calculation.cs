@@ -801,7 +801,7 @@ namespace Quadri_Grasshopper_Connector
             }
             int rows = 0;
 
-            int ServerGridFacesCount = (NrOfRows - 1) * (NrOfColumns - 1);
+            int ServerGridFacesCount = (NrOfRows - 1) * NrOfColumns;
             // uv faces hr
 
             for (int i = 0; i < ServerGridFacesCount; i++)

@@ -29,7 +29,7 @@ namespace Quadri_Grasshopper_Connector
         }
         public override string ToString()
         {
-            if (NTCType == QuadriType.DESIGNTASK)
+            if (NTCType == QuadriType.TASK)
             {
                 return Name;
             }
