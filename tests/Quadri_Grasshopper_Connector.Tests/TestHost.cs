@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
 using Novapoint.Service.TaskConnector;
@@ -71,6 +73,19 @@ namespace Quadri_Grasshopper_Connector.Tests
         }
 
         /// <summary>
+        /// An alignment design task in the model, with the alignment's design curve as its feature, added to the design
+        /// task's calculation basis.
+        /// </summary>
+        public static AlignmentDesignTask AddAlignment(GeneralDesignTask task, Alignment alignment)
+        {
+            var alignmentTask = new AlignmentDesignTask(alignment) { Name = alignment.Name };
+            QuadriModel.GeneralDesignTasks.ChildTasks.Add(alignmentTask);
+            AddFeature(alignmentTask, alignment.Name, new NDAPI_DesignCurve());
+            task.CalculationBasisQuery.SelectedTasks.Add(alignmentTask);
+            return alignmentTask;
+        }
+
+        /// <summary>
         /// Solves the components in one document, in the order given.
         /// </summary>
         public static GH_Document Solve(params GH_Component[] components)
@@ -122,6 +137,25 @@ namespace Quadri_Grasshopper_Connector.Tests
                 properties.Add(new KeyValuePair<string, string>(keysAndValues[i], keysAndValues[i + 1]));
             }
             return properties;
+        }
+
+        /// <summary>
+        /// Points as "x,y,z x,y,z ...", rounded, to compare coordinates in one assert.
+        /// </summary>
+        public static string Xyz(IEnumerable<NDAPI_Point> points)
+        {
+            string F(double v) => (Math.Abs(v) < 1e-9 ? 0 : v).ToString("0.######", CultureInfo.InvariantCulture);
+            return string.Join(" ", points.Select(p => F(p.X) + "," + F(p.Y) + "," + F(p.Z)));
+        }
+
+        /// <summary>
+        /// An image file in the temporary folder; only its existence matters.
+        /// </summary>
+        public static string ImageFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "qgc-" + Guid.NewGuid().ToString("N") + ".png");
+            File.WriteAllBytes(path, new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+            return path;
         }
 
         /// <summary>
