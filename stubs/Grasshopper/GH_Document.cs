@@ -12,8 +12,6 @@ namespace Grasshopper.Kernel
 
         public GH_EventServer EventServer { get; } = new GH_EventServer();
 
-        public bool IsModified { get; private set; }
-
         public void AddObject(GH_Component obj, bool update)
         {
             obj.Document = this;
@@ -36,9 +34,9 @@ namespace Grasshopper.Kernel
             _solving = false;
         }
 
+        // Marks the document as changed; the stand-in keeps no such state.
         public void Modified()
         {
-            IsModified = true;
         }
 
         internal void RequestSolution()

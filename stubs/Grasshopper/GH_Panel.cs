@@ -9,8 +9,6 @@ namespace Grasshopper.Kernel.Special
     {
         public string Name => "Panel";
 
-        public string NickName => "Panel";
-
         public GH_ParamAccess Access => GH_ParamAccess.list;
 
         public bool Optional { get; set; }

@@ -17,72 +17,72 @@ namespace Grasshopper.Kernel
 
         public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access)
         {
-            return Add(name, nickname, access, null);
+            return Add(name, access, null);
         }
 
         public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access)
         {
-            return Add(name, nickname, access, null);
+            return Add(name, access, null);
         }
 
         public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default)
         {
-            return Add(name, nickname, access, @default);
+            return Add(name, access, @default);
         }
 
         public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access)
         {
-            return Add(name, nickname, access, null);
+            return Add(name, access, null);
         }
 
         public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default)
         {
-            return Add(name, nickname, access, @default);
+            return Add(name, access, @default);
         }
 
         public int AddTextParameter(string name, string nickname, string description)
         {
-            return Add(name, nickname, GH_ParamAccess.item, null);
+            return Add(name, GH_ParamAccess.item, null);
         }
 
         public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access)
         {
-            return Add(name, nickname, access, null);
+            return Add(name, access, null);
         }
 
         public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access, string @default)
         {
-            return Add(name, nickname, access, @default);
+            return Add(name, access, @default);
         }
 
         public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access, List<string> @default)
         {
-            return Add(name, nickname, access, @default);
+            return Add(name, access, @default);
         }
 
         public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access)
         {
-            return Add(name, nickname, access, null);
+            return Add(name, access, null);
         }
 
         public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access)
         {
-            return Add(name, nickname, access, null);
+            return Add(name, access, null);
         }
 
         public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access)
         {
-            return Add(name, nickname, access, null);
+            return Add(name, access, null);
         }
 
         public int AddRectangleParameter(string name, string nickname, string description)
         {
-            return Add(name, nickname, GH_ParamAccess.item, null);
+            return Add(name, GH_ParamAccess.item, null);
         }
 
-        private int Add(string name, string nickname, GH_ParamAccess access, object @default)
+        private int Add(string name, GH_ParamAccess access, object @default)
         {
-            var param = new ComponentParam(name, nickname, access);
+            var param = new ComponentParam(name, access);
             if (@default != null)
             {
                 param.SetPersistentData(@default);

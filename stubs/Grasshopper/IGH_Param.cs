@@ -9,8 +9,6 @@ namespace Grasshopper.Kernel
     {
         string Name { get; }
 
-        string NickName { get; }
-
         GH_ParamAccess Access { get; }
 
         bool Optional { get; set; }
@@ -31,16 +29,13 @@ namespace Grasshopper.Kernel
     {
         private readonly List<object> _persistentData = new List<object>();
 
-        public ComponentParam(string name, string nickname, GH_ParamAccess access)
+        public ComponentParam(string name, GH_ParamAccess access)
         {
             Name = name;
-            NickName = nickname;
             Access = access;
         }
 
         public string Name { get; }
-
-        public string NickName { get; }
 
         public GH_ParamAccess Access { get; }
 

@@ -44,6 +44,23 @@ namespace Quadri_Grasshopper_Connector.Tests
         }
 
         [Fact]
+        public void AlignmentsReachedThroughACollectionNeedQuadri22()
+        {
+            TestHost.OpenModel();
+            var task = TestHost.AddDesignTask("Design");
+            var alignment = new Alignment { Name = "Road" };
+            var collection = new CollectionTask { Name = "Roads" };
+            collection.SelectionQuery.SelectedTasks.Add(TestHost.AddAlignment(task, alignment));
+            task.CalculationBasisQuery.SelectedTasks = new List<Task> { collection };
+            QuadriModel.ProductControlTasks.ChildTasks.Add(collection);
+
+            Assert.Same(alignment, TestHost.SelectFeatures(task).Single().NTCAlignmentTask);
+
+            QuadriModel.QuadriVersion = new System.Version(21, 0);
+            Assert.Empty(TestHost.SelectFeatures(task));
+        }
+
+        [Fact]
         public void RequestedPropertiesAreInTheFeaturesText()
         {
             TestHost.OpenModel();
