@@ -27,12 +27,10 @@ namespace GH_IO.Serialization
         private readonly Dictionary<string, object> _items = new Dictionary<string, object>();
         private readonly Dictionary<string, GH_LooseChunk> _chunks = new Dictionary<string, GH_LooseChunk>();
 
+        // The name is what the chunk is known by in its parent; the stand-in keeps it there only.
         public GH_LooseChunk(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; }
 
         public GH_IWriter CreateChunk(string name)
         {

@@ -16,64 +16,60 @@ namespace Grasshopper.Kernel.Types
             Value = value;
         }
 
-        public object Value { get; set; }
+        public object Value { get; }
 
         object IGH_Wrapper.RawValue => Value;
     }
 
-    public class GH_Point : IGH_Wrapper
+    // The base of the typed wrappers: holds one value and casts it out.
+    public abstract class GH_Goo<T> : IGH_Wrapper
     {
-        public GH_Point()
+        protected GH_Goo()
         {
         }
 
-        public GH_Point(Point3d value)
+        protected GH_Goo(T value)
         {
             Value = value;
         }
 
-        public Point3d Value { get; set; }
+        public T Value { get; }
 
         object IGH_Wrapper.RawValue => Value;
 
-        public bool CastTo<T>(out T target)
+        public bool CastTo<Q>(out Q target)
         {
-            return Wrapper.CastTo(Value, out target);
-        }
-    }
-
-    public class GH_Circle : IGH_Wrapper
-    {
-        public GH_Circle()
-        {
-        }
-
-        public GH_Circle(Circle value)
-        {
-            Value = value;
-        }
-
-        public Circle Value { get; set; }
-
-        object IGH_Wrapper.RawValue => Value;
-
-        public bool CastTo<T>(out T target)
-        {
-            return Wrapper.CastTo(Value, out target);
-        }
-    }
-
-    internal static class Wrapper
-    {
-        internal static bool CastTo<T>(object value, out T target)
-        {
-            if (value is T result)
+            if (Value is Q result)
             {
                 target = result;
                 return true;
             }
             target = default;
             return false;
+        }
+    }
+
+    public class GH_Point : GH_Goo<Point3d>
+    {
+        public GH_Point()
+        {
+        }
+
+        public GH_Point(Point3d value)
+            : base(value)
+        {
+        }
+    }
+
+    public class GH_Circle : GH_Goo<Circle>
+    {
+        public GH_Circle()
+        {
+        }
+
+        public GH_Circle(Circle value)
+            : base(value)
+        {
         }
     }
 }

@@ -10,24 +10,14 @@ namespace Rhino.Geometry
         // Each face is a planar polygon: its corners in order, without repeating the first.
         internal List<Point3d[]> Polygons { get; } = new List<Point3d[]>();
 
-        // A solid when it is a closed shell: every edge is shared by exactly two faces.
+        // A solid when it is a closed shell: its faces' mesh has no naked edge.
         public bool IsSolid
         {
             get
             {
-                var count = new Dictionary<(Point3d, Point3d), int>();
-                foreach (Point3d[] polygon in Polygons)
-                {
-                    for (int i = 0; i < polygon.Length; i++)
-                    {
-                        Point3d a = polygon[i];
-                        Point3d b = polygon[(i + 1) % polygon.Length];
-                        var key = Before(a, b) ? (a, b) : (b, a);
-                        count.TryGetValue(key, out int n);
-                        count[key] = n + 1;
-                    }
-                }
-                return count.Count > 0 && count.Values.All(n => n == 2);
+                var mesh = new Mesh();
+                mesh.Append(Mesh.CreateFromBrep(this, null));
+                return mesh.IsClosed;
             }
         }
 
@@ -110,11 +100,6 @@ namespace Rhino.Geometry
                 Polygons[f] = Polygons[f].Select(xform.Apply).ToArray();
             }
             return true;
-        }
-
-        private static bool Before(Point3d a, Point3d b)
-        {
-            return a.X != b.X ? a.X < b.X : a.Y != b.Y ? a.Y < b.Y : a.Z < b.Z;
         }
     }
 

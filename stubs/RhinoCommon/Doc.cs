@@ -54,24 +54,11 @@ namespace Rhino
 
         public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Meters;
 
-        // The name of the model units (this stand-in has no page units), e.g. "Meters", "meter" or "m".
+        // The plural name of the model units, e.g. "Meters" (the plug-in asks for no singular or abbreviated name).
         public string GetUnitSystemName(bool modelUnits, bool capitalize, bool singular, bool abbreviate)
         {
-            string name;
-            if (abbreviate)
-            {
-                string[] abbreviations = { "none", "mm", "cm", "m", "km", "in", "ft" };
-                name = abbreviations[(int)ModelUnitSystem];
-            }
-            else
-            {
-                name = ModelUnitSystem.ToString().ToLowerInvariant();
-                if (singular && ModelUnitSystem != UnitSystem.None)
-                {
-                    name = ModelUnitSystem == UnitSystem.Feet ? "foot" : name.Substring(0, name.Length - 1);
-                }
-            }
-            return capitalize ? char.ToUpperInvariant(name[0]) + name.Substring(1) : name;
+            string name = ModelUnitSystem.ToString();
+            return capitalize ? name : name.ToLowerInvariant();
         }
     }
 

@@ -97,13 +97,8 @@ namespace Rhino.Geometry
             {
                 return null;
             }
-            Point3d[] points = Vertices.ToPoint3dArray();
-            int[] ids = PositionIds();
-            var position = new Dictionary<int, Point3d>();
-            for (int i = points.Length - 1; i >= 0; i--)
-            {
-                position[ids[i]] = points[i];
-            }
+            // Naked edges join position ids, which are the indexes of the first vertex at each position.
+            Point3d[] position = Vertices.ToPoint3dArray();
             var used = new bool[naked.Count];
             var loops = new List<Polyline>();
             for (int first = 0; first < naked.Count; first++)
