@@ -72,7 +72,10 @@ namespace Quadri_Grasshopper_Connector
                         var tempObj = tempList.Where(e => e.QuadriType != QuadriType.ALIGNMENT).ToList();
                         surfaceFeatures.AddRange(tempObj);
                         lineFeatures.AddRange(tempSorted);
-                        err.Add(errTempBuilder.ToString());
+                        if (errTempBuilder.Length > 0)
+                        {
+                            err.Add(errTempBuilder.ToString());
+                        }
                     }
                 }
             }
@@ -762,7 +765,7 @@ namespace Quadri_Grasshopper_Connector
             Vector3d DirVector = new Vector3d(inputGridSurface.DirectionVerter.X, inputGridSurface.DirectionVerter.Y, 0);
 
             var GridPointRefList = new List<NDAPI_Point>();
-            double rotationAngle = Vector3d.VectorAngle(yAxis, DirVector);
+            double rotationAngle = Vector3d.VectorAngle(yAxis, DirVector) * (DirVector.Y > 0 ? -1 : 1);
 
             if (rotationAngle != -1.23432101234321E+308)
             {

@@ -89,7 +89,7 @@ namespace Novapoint.Service.TaskConnector
         public Query CalculationBasisQuery { get; set; } = new Query();
 
         /// <summary>
-        /// Copies of the calculation basis's features, each geometry wrapped in a multi geometry:
+        /// Copies of the calculation basis's features with their OBJ_ attributes only, each geometry wrapped in a multi geometry:
         /// every feature for the All mode, polylines for the Lines mode, surfaces for the Surfaces mode.
         /// </summary>
         public List<Feature> GetClippedFeaturesFromInputQuery(ClippingMode mode)
@@ -106,6 +106,7 @@ namespace Novapoint.Service.TaskConnector
                 if (selected)
                 {
                     var copy = feature.Copy();
+                    copy.Attributes.RemoveAll(a => !a.Key.StartsWith("OBJ_"));
                     var multiGeometry = new NDAPI_MultiGeometry();
                     multiGeometry.AddGeometry(feature.Geometry);
                     copy.Geometry = multiGeometry;

@@ -41,6 +41,7 @@ namespace Quadri_Grasshopper_Connector.Tests
             Assert.Equal(new[] { "GENERALDESIGN;Basis", "ALIGNMENTDESIGN;Road" },
                 TestHost.Output<QuadriTask>(selector, 1).Select(t => t.TOOLTYPE.ToUpper() + ";" + t.NTCTask.Name));
             Assert.Empty(TestHost.Errors(selector));
+            Assert.Empty(TestHost.Warnings(selector));
         }
 
         [Fact]
@@ -69,11 +70,11 @@ namespace Quadri_Grasshopper_Connector.Tests
             basis.ResultFeatures[0].Attributes.Add(new KeyValuePair<string, string>("Material", "Steel"));
             basis.ResultFeatures[1].Attributes.Add(new KeyValuePair<string, string>("Colour", "Red"));
 
-            // Names are trimmed and empty ones dropped; a property a feature lacks reads N/A.
+            // Names are trimmed and empty ones dropped; the fields follow the names; a property a feature lacks reads N/A.
             var features = TestHost.SelectFeatures(task, " Material ", "", "Colour");
 
             Assert.Equal(2, features.Count);
-            Assert.EndsWith(";F1;<0>Red;<1>N/A", features[0].ToString());
+            Assert.EndsWith(";F1;<0>N/A;<1>Red", features[0].ToString());
             Assert.EndsWith(";F0 (1.000, 2.000, 3.000)[Meters];<0>Steel;<1>N/A", features[1].ToString());
         }
 

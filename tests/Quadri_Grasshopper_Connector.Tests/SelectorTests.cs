@@ -113,6 +113,14 @@ namespace Quadri_Grasshopper_Connector.Tests
             Assert.Equal(new[] { "Line;False;0;0;150000;10000;25000;0.1" }, TestHost.Output<string>(selector, 4));
             Assert.Equal(new[] { "1;75000;17500;3000000" }, TestHost.Output<string>(selector, 5));
             Assert.Empty(TestHost.Warnings(selector));
+
+            // A second solve reads the model's alignment as the first did.
+            var again = new comp_SelectQuadriAlignment();
+            SolveJoined(task, again);
+            for (int output = 0; output < 6; output++)
+            {
+                Assert.Equal(TestHost.Output(selector, output), TestHost.Output(again, output));
+            }
         }
 
         [Fact]
@@ -194,6 +202,23 @@ namespace Quadri_Grasshopper_Connector.Tests
             Assert.Equal(new[] { 1, 2, 4, 5, 6 }, faces.Where((f, i) => i % 2 == 0).Select(f => f.A));
             Assert.Equal(new[] { "6,7,11", "6,11,10" }, faces.Skip(8).Select(f => f.A + "," + f.B + "," + f.C));
             Assert.Equal("14,22,6", Xyz(mesh.Vertices.ToPoint3dArray()[6]));
+        }
+
+        [Fact]
+        public void GridRowsFollowTheGridsDirection()
+        {
+            foreach (var (y, second) in new[] { (1, "100,205,0"), (-1, "100,195,0") })
+            {
+                var grid = new NDAPI_GridSurface
+                {
+                    NumberOfRows = 2, NumberOfColumns = 3, GridSize = 5, GridValues = new List<double>(new double[6]),
+                    LowleftCorner = new NDAPI_Point(100, 200, 0), DirectionVerter = new NDAPI_Point(0, y, 0)
+                };
+
+                var mesh = Calculation.GetGridCoordinates(grid, UnitSystem.Meters);
+
+                Assert.Equal(second, Xyz(mesh.Vertices.ToPoint3dArray()[1]));
+            }
         }
 
         [Fact]

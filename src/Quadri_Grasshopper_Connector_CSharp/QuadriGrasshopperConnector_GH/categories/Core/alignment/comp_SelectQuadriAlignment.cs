@@ -111,6 +111,7 @@ namespace Quadri_Grasshopper_Connector
                     QuadriHorizontalElement quadriHorizEleme = new QuadriHorizontalElement(horElem);
                     quadriHorizEleme.ConvertHElementFromMeter(currentUnitSystem);
                     outputHorElements.Add(quadriHorizEleme.ToString());
+                    quadriHorizEleme.ConvertHElementToMeter(currentUnitSystem);
                 }
 
                 foreach (Vianova.Novapoint.Service.VerticalAlignmentElement verElem in verticalElements)
@@ -118,6 +119,7 @@ namespace Quadri_Grasshopper_Connector
                     QuadriVerticalElement quadriVerticalEleme = new QuadriVerticalElement(verElem);
                     quadriVerticalEleme.ConvertHElementFromMeter(currentUnitSystem);
                     outputVertElements.Add(quadriVerticalEleme.ToString());
+                    quadriVerticalEleme.ConvertHElementToMeter(currentUnitSystem);
                 }
 
                 foreach (Vianova.Novapoint.Service.VerticalAlignmentPIElement verPIElem in verticalPIElements)
@@ -125,6 +127,7 @@ namespace Quadri_Grasshopper_Connector
                     QuadriVerticalPIElement quadriVerticalPIEleme = new QuadriVerticalPIElement(verPIElem);
                     quadriVerticalPIEleme.ConvertHElementFromMeter(currentUnitSystem);
                     outputVertPIElements.Add(quadriVerticalPIEleme.ToString());
+                    quadriVerticalPIEleme.ConvertHElementToMeter(currentUnitSystem);
                 }
             }
 			
