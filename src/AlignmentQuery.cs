@@ -83,9 +83,6 @@ namespace Quadri_Grasshopper_Connector
 
         public Tuple<Point3d, Vector3d> HandleInputChainageWithOffset(List<KeyValuePair<double, Point3d>> inputAlignmentGeometry, double inputChainage, double inputoffsetLength, double inputOffsetAngle, bool inputperpendicular)
         {
-            outputPointList.Clear();
-            outputTangentList.Clear();
-
             AlignmentGeometry = inputAlignmentGeometry;
             offsetAngle = inputOffsetAngle;
             offsetLength = inputoffsetLength;
@@ -167,6 +164,10 @@ namespace Quadri_Grasshopper_Connector
                             tangetVector = GetTangetVector(inputAlignmentGeom[i].Value, inputAlignmentGeom[i+1].Value);
                         }
                         
+                    }
+                    else if (i == 0)                                                            // Chainage before the first value: not found
+                    {
+                        break;
                     }
                     else
                     {

@@ -206,7 +206,7 @@ namespace Quadri_Grasshopper_Connector
 
             foreach (KeyValuePair<int, QuadriFeature> polygonLine in PolyLineFeatures)    // Query comparing ids present in the polytline but not in the surface list
             {
-                if (TempOutputFeatures.Any(a => a.Key==polygonLine.Key)==false)        
+                if (TempOutputFeatures.Any(a => a.Key==polygonLine.Key)==false && SetDifferenceIntersections.Contains(polygonLine.Key)==false)        
                 {   
                     SetDifferenceIntersections.Add(polygonLine.Key);
                 }

@@ -41,10 +41,10 @@ namespace Quadri_Grasshopper_Connector
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddGenericParameter(
-                strParam.DesignTask, strParam.DesignTask_short, strParam.DesignTask_desc, GH_ParamAccess.item);
+                strParam.DesignTask, strParam.DesignTask_short, strParam.DesignTask_desc, GH_ParamAccess.list);
 
             int createdIndex = pManager.AddGenericParameter(
-                strParam.PropertiesInput, strParam.PropertyInput_short, strParam.PropertyInput_desc, GH_ParamAccess.item);
+                strParam.PropertiesInput, strParam.PropertyInput_short, strParam.PropertyInput_desc, GH_ParamAccess.list);
             pManager[createdIndex].Optional = true;
 
         }

@@ -132,7 +132,7 @@ namespace Quadri_Grasshopper_Connector
                 {
                     foreach (var name in namePropertyExprList)
                     {
-                        AddNeededAttributesToFeatures(lineFeatures, featsWithAttributes, string.Format(name));
+                        AddNeededAttributesToFeatures(lineFeatures, featsWithAttributes, name);
                     }
                 }
                 if (surfFeats.Count > 0)
@@ -177,7 +177,7 @@ namespace Quadri_Grasshopper_Connector
                             break;
                         }
                     }
-                    if (!hasFound)
+                    if (!hasFound && !quadriFeature.AttributesAsDict.ContainsKey(propertyNameExpr))
                     {
                         quadriFeature.AttributesAsDict.Add(propertyNameExpr, string.Empty);
                     }
@@ -294,6 +294,7 @@ namespace Quadri_Grasshopper_Connector
                 });
                 textureHandlingError += tempError + "\n";
             }
+            textureHandlingError += generalError;
 
             return outputList;
         }
@@ -343,6 +344,7 @@ namespace Quadri_Grasshopper_Connector
                     return false;
                 }
 
+                error = "ERROR: Unexpected error when creating task result features. \nException message: " + e.Message;
                 return false;
             }
 
@@ -370,6 +372,7 @@ namespace Quadri_Grasshopper_Connector
                     error = "ERROR: Unexpected error when ending session after attempting to show the Conversion rule editor. \nException message: " + eSessions.Message;
                     return false;
                 }
+                return true;
             }
 
             try
@@ -804,7 +807,7 @@ namespace Quadri_Grasshopper_Connector
             }
             int rows = 0;
 
-            int ServerGridFacesCount = (NrOfRows - 1) * NrOfColumns;
+            int ServerGridFacesCount = GridPointRefList.Count > 0 ? (NrOfRows - 1) * NrOfColumns : 0;
             // uv faces hr
 
             for (int i = 0; i < ServerGridFacesCount; i++)

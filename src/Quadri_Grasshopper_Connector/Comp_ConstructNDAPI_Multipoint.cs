@@ -42,7 +42,7 @@ namespace Quadri_Grasshopper_Connector
             if (!DA.GetDataList(0, inputPoints)) return;
             if (!DA.GetDataList(1, inputProperties)) return;
 
-            outputMultipoint.Geometries.Clear();
+            outputMultipoint = new NDAPI_MultiPoint();
 
             TaskConnectionManager.VersionNumberCheckFlag(false);
 

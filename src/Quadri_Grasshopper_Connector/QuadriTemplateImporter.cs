@@ -80,6 +80,7 @@ namespace Quadri_Grasshopper_Connector
             catch (Exception ex)
             {
                 WarningMessage = "Failed to register task template."+"\nException: "+ex.Message;
+                return false;
             }
             
             return true;    

@@ -13,7 +13,7 @@ namespace Grasshopper.Kernel
         // The item of the current run; false when the input has no data.
         bool GetData<T>(int index, ref T destination);
 
-        // Appends the input's whole list; false when the input has no data.
+        // Appends the input's whole list (an item-access input: the run's item); false when the input has no data.
         bool GetDataList<T>(int index, List<T> list);
 
         void SetData(int paramIndex, object data);
@@ -50,10 +50,15 @@ namespace Grasshopper.Kernel
 
         public bool GetDataList<T>(int index, List<T> list)
         {
-            List<object> data = _component.Params.Input[index].VolatileData;
+            IGH_Param input = _component.Params.Input[index];
+            List<object> data = input.VolatileData;
             if (data.Count == 0)
             {
                 return false;
+            }
+            if (input.Access == GH_ParamAccess.item)
+            {
+                data = new List<object> { data[Math.Min(_run, data.Count - 1)] };
             }
             foreach (object value in data)
             {

@@ -94,6 +94,12 @@ namespace Quadri_Grasshopper_Connector.Tests
             Assert.Equal("1,2,3 4,5.5,0", TestHost.Xyz(((NDAPI_MultiPoint)GeometryOf(TestHost.Output(multipoint).Single())).Geometries));
             Assert.All(points.Concat(TestHost.Output(line)).Concat(TestHost.Output(multipoint)),
                 o => Assert.Contains(Named, ((QuadriObjectCommon)o).GetFeature().Attributes));
+
+            // A new solution leaves the multipoint given before as it was.
+            var earlier = TestHost.Output(multipoint).Single();
+            TestHost.Feed(multipoint, 0, new Point3d(0, 0, 0));
+            TestHost.Solve(properties, multipoint);
+            Assert.Equal(2, ((NDAPI_MultiPoint)GeometryOf(earlier)).Geometries.Count);
         }
 
         [Fact]

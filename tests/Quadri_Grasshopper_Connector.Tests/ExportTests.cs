@@ -122,10 +122,13 @@ namespace Quadri_Grasshopper_Connector.Tests
             TestHost.Connect(points, 0, two, 1);
             var toLocked = Export(new object[] { new QuadriDesignTask(locked) });
             TestHost.Connect(points, 0, toLocked, 1);
-            TestHost.Solve(points, two, toLocked);
+            var toNoTask = Export(new object[] { new QuadriDesignTask(null) });
+            TestHost.Connect(points, 0, toNoTask, 1);
+            TestHost.Solve(points, two, toLocked, toNoTask);
 
             Assert.Equal(new[] { "More than one Design Task provided as input. There can only be one target Design Task for the Quadri Export." }, TestHost.Errors(two));
             Assert.Equal(new[] { "Input Design Task is locked. Unable to perform export." }, TestHost.Errors(toLocked));
+            Assert.Empty(TestHost.Errors(toNoTask));
             Assert.Empty(first.ResultFeatures);
             Assert.Empty(second.ResultFeatures);
             Assert.Equal(new[] { "Kept" }, locked.ResultFeatures.Select(f => f.Attributes.Single().Value));

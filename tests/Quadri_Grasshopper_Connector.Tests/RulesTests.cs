@@ -36,6 +36,11 @@ namespace Quadri_Grasshopper_Connector.Tests
             var output = new NTCFeaturePrioritation(input).FinalOutputFeatures;
 
             Assert.Equal(new CalcBasisObject[] { refLine, polygonSurface, polygonLine, noClipping }, output);
+
+            // Two lines of one polygon without a surface come out once each.
+            var secondPolygonLine = Feature(4, QuadriType.LINE, Task.ClippingMode.PolygonOnlyPlan);
+            output = new NTCFeaturePrioritation(new List<CalcBasisObject> { polygonLine, secondPolygonLine }).FinalOutputFeatures;
+            Assert.Equal(new CalcBasisObject[] { polygonLine, secondPolygonLine }, output);
         }
 
         [Fact]
@@ -103,6 +108,11 @@ namespace Quadri_Grasshopper_Connector.Tests
             var atBend = query.HandleInputChainage(geometry, 10);
             AssertClose(10, 0, 5, atBend.Item1);
             AssertClose(1 / System.Math.Sqrt(5), 0.5, 0.5 / System.Math.Sqrt(5), atBend.Item2);
+
+            // Before the first chainage, as past the last, nothing is found.
+            var before = query.HandleInputChainage(Alignment(5, 0, 0, 0, 15, 10, 0, 0), 2);
+            AssertClose(0, 0, 0, before.Item1);
+            AssertClose(0, 0, 0, before.Item2);
         }
 
         [Fact]
@@ -113,6 +123,11 @@ namespace Quadri_Grasshopper_Connector.Tests
 
             AssertClose(5, -2, 0, query.HandleInputChainageWithOffset(geometry, 5, 2, 0, false).Item1);
             AssertClose(5, 0, 2, query.HandleInputChainageWithOffset(geometry, 5, 2, 90, false).Item1);
+
+            // A list of chainages gives a point and a tangent for each.
+            query.HandleInputChainageWithOffset(geometry, new List<double> { 2, 8 }, 2, 0, false);
+            Assert.Equal(new double[] { 2, 8 }, query.outputPointList.Select(p => p.X));
+            Assert.Equal(2, query.outputTangentList.Count);
         }
 
         [Fact]

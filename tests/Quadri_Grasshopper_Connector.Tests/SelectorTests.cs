@@ -202,6 +202,10 @@ namespace Quadri_Grasshopper_Connector.Tests
             Assert.Equal(new[] { 1, 2, 4, 5, 6 }, faces.Where((f, i) => i % 2 == 0).Select(f => f.A));
             Assert.Equal(new[] { "6,7,11", "6,11,10" }, faces.Skip(8).Select(f => f.A + "," + f.B + "," + f.C));
             Assert.Equal("14,22,6", Xyz(mesh.Vertices.ToPoint3dArray()[6]));
+
+            // With fewer heights than rows times columns, there is nothing to mesh.
+            grid.GridValues.RemoveAt(11);
+            Assert.Empty(Calculation.GetGridCoordinates(grid, UnitSystem.Meters).Faces.ToList());
         }
 
         [Fact]

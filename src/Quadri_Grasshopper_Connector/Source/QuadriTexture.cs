@@ -30,7 +30,7 @@ namespace Quadri_Grasshopper_Connector
         public bool InstantiateFeature(out string error)
         {
             error = "";
-            if(NTCFeature != null || string.IsNullOrEmpty(Texture.Uri))
+            if(NTCFeature != null && !string.IsNullOrEmpty(Texture.Uri))
             {
                 TextureTinSurface.Texture = Texture;
                 NTCFeature.Geometry = TextureTinSurface;
