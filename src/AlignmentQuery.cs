@@ -270,10 +270,10 @@ namespace Quadri_Grasshopper_Connector
         List<double> CreateIntervalList(List<KeyValuePair<double,Point3d>> inputAlignmentGeometry, double intervalInput, int start, int end)
         {
             double startValue = 0;
-            double minValueAlignment = Convert.ToDouble(inputAlignmentGeometry[0].Key);
-            double maxValueAlignment = Convert.ToDouble(inputAlignmentGeometry[inputAlignmentGeometry.Count-1].Key);
-            double startIntervalValue = Convert.ToInt32(start);
-            double endIntervalValue = Convert.ToInt32(end);
+            double minValueAlignment = inputAlignmentGeometry[0].Key;
+            double maxValueAlignment = inputAlignmentGeometry[inputAlignmentGeometry.Count-1].Key;
+            double startIntervalValue = start;
+            double endIntervalValue = end;
 
             if (start < minValueAlignment)
             {

@@ -146,10 +146,8 @@ namespace Quadri_Grasshopper_Connector
             // Sorts input list for input features, may be extended in the future with conditional logic
             foreach (CalcBasisObject androgynousFeature in inputList)
             {
-                if (androgynousFeature as QuadriFeature != null)        // Check Quadri features for clipping mode keys
+                if (androgynousFeature is QuadriFeature calcBasisInputFeature)        // Check Quadri features for clipping mode keys
                 {
-                    QuadriFeature calcBasisInputFeature = (QuadriFeature)androgynousFeature;
-
                     switch (calcBasisInputFeature.ClippingMode)
                     {
                         case Task.ClippingMode.NoClipping:

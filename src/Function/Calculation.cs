@@ -770,7 +770,7 @@ namespace Quadri_Grasshopper_Connector
             var GridPointRefList = new List<NDAPI_Point>();
             double rotationAngle = Vector3d.VectorAngle(yAxis, DirVector) * (DirVector.Y > 0 ? -1 : 1);
 
-            if (rotationAngle != -1.23432101234321E+308)
+            if (rotationAngle != RhinoMath.UnsetValue)
             {
                 foreach (var gridpoint in OriginalProjectedGridPointList)
                 {

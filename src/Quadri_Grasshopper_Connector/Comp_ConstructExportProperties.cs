@@ -73,7 +73,7 @@ namespace Quadri_Grasshopper_Connector
                 {
                     if (_additionalPropertyValues[i] is string)
                     {
-                        _stringOutputValues.Add((string)_additionalPropertyValues[i]);
+                        _stringOutputValues.Add(_additionalPropertyValues[i]);
                     }
                     else
                     {

@@ -60,7 +60,7 @@ namespace Quadri_Grasshopper_Connector
             }
                 
 
-            if (inputTask?.NTCDesignTask?.Status != (Vianova.Novapoint.Service.TaskType.ReservationStatus)3) {
+            if (inputTask?.NTCDesignTask?.Status != Vianova.Novapoint.Service.TaskType.ReservationStatus.Locked) {
                 QuadriDesignTask targetTask = inputTask;
                 if ( targetTask?.NTCDesignTask is null) { return; }
 

@@ -45,9 +45,9 @@ namespace Quadri_Grasshopper_Connector
             if (curve != null)
             {
                 return new QuadriFeature(QuadriType.ALIGNMENT,
-                                                inputCurrentTask as Task,
-                                                inputFeature as Feature,
-                                                curve as Geometry,
+                                                inputCurrentTask,
+                                                inputFeature,
+                                                curve,
                                                 clippingMode);
             }
 
@@ -55,9 +55,9 @@ namespace Quadri_Grasshopper_Connector
             if (srf != null)
             {
                 return new QuadriFeature(QuadriType.SURFACE,
-                                                inputCurrentTask as Task,
-                                                inputFeature as Feature,
-                                                srf as Geometry,
+                                                inputCurrentTask,
+                                                inputFeature,
+                                                srf,
                                                 clippingMode);
             }
 
@@ -65,9 +65,9 @@ namespace Quadri_Grasshopper_Connector
             if (point != null)
             {
                 return new QuadriFeature(QuadriType.POINT,
-                                                inputCurrentTask as Task,
-                                                inputFeature as Feature,
-                                                point as Geometry,
+                                                inputCurrentTask,
+                                                inputFeature,
+                                                point,
                                                 clippingMode);
             }
 
@@ -75,9 +75,9 @@ namespace Quadri_Grasshopper_Connector
             if (multipoint != null)
             {
                 return new QuadriFeature(QuadriType.MULTIPOINT,
-                                                inputCurrentTask as Task,
-                                                inputFeature as Feature,
-                                                multipoint as Geometry,
+                                                inputCurrentTask,
+                                                inputFeature,
+                                                multipoint,
                                                 clippingMode);
             }
 
@@ -85,9 +85,9 @@ namespace Quadri_Grasshopper_Connector
             if (polyline is not null)
             {
                 return new QuadriFeature(QuadriType.LINE,
-                                                inputCurrentTask as Task,
-                                                inputFeature as Feature,
-                                                polyline as Geometry,
+                                                inputCurrentTask,
+                                                inputFeature,
+                                                polyline,
                                                 clippingMode);
             }
 
@@ -97,9 +97,9 @@ namespace Quadri_Grasshopper_Connector
                 if (boundedSolid.Boundaries.Count != 0)
                 {
                     var boundedGeometry = new QuadriFeature(QuadriType.BOUNDEDSOLID,
-                                                                      inputCurrentTask as Task,
-                                                                      inputFeature as Feature,
-                                                                      boundedSolid as Geometry,
+                                                                      inputCurrentTask,
+                                                                      inputFeature,
+                                                                      boundedSolid,
                                                                       clippingMode);
                     if (boundedSolid.Boundaries[0] is NDAPI_TinSurface || boundedSolid.Boundaries[0] is NDAPI_BoundedSurface)
                     {
@@ -121,9 +121,9 @@ namespace Quadri_Grasshopper_Connector
             if (extrusionSolid != null)
             {
                 return new QuadriFeature(QuadriType.EXTRUSION,
-                                                inputCurrentTask as Task,
-                                                inputFeature as Feature,
-                                                extrusionSolid as Geometry,
+                                                inputCurrentTask,
+                                                inputFeature,
+                                                extrusionSolid,
                                                 clippingMode);
             }
 
@@ -131,9 +131,9 @@ namespace Quadri_Grasshopper_Connector
             if (gridSurface != null)
             {
                 return new QuadriFeature(QuadriType.SURFACE,
-                                                inputCurrentTask as Task,
-                                                inputFeature as Feature,
-                                                gridSurface as Geometry,
+                                                inputCurrentTask,
+                                                inputFeature,
+                                                gridSurface,
                                                 clippingMode);
             }
 
