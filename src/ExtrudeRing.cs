@@ -157,8 +157,7 @@ namespace Quadri_Grasshopper_Connector
 
             foreach (var input in inputList)
             {
-                GH_Point gHPoint = new GH_Point();
-                gHPoint = input as GH_Point;
+                GH_Point gHPoint = input as GH_Point;
                 if(gHPoint == null) { return false; }                       // Returns false if a later input is not a point value
                 Point3d pointOut = new Point3d();   
                 gHPoint.CastTo<Point3d>(out pointOut);      // Casts input point to grasshopper point

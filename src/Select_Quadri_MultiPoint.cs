@@ -55,8 +55,7 @@ namespace Quadri_Grasshopper_Connector
                 return;
             }
 
-            var photo = inputObject;
-            if (photo?.Value is not QuadriFeature multiPointFeature)
+            if (inputObject?.Value is not QuadriFeature multiPointFeature)
             {
                 return;
             }

@@ -52,8 +52,7 @@ namespace Quadri_Grasshopper_Connector
                 return;
             }
 
-            var photo = inputObject;
-            if (photo?.Value is not QuadriFeature inputFeature)
+            if (inputObject?.Value is not QuadriFeature inputFeature)
             {
                 return;
             }
@@ -75,8 +74,7 @@ namespace Quadri_Grasshopper_Connector
 
             UnitSystem currentUnitSystem = UnitConverter.GetCurrentUnitSystem();
 
-            Mesh outputMesh = new Mesh();
-            outputMesh = Calculation.GetMeshFromOpenSolidFeature(inputFeature, currentUnitSystem);
+            Mesh outputMesh = Calculation.GetMeshFromOpenSolidFeature(inputFeature, currentUnitSystem);
             
             DA.SetData(0, outputMesh);
         }

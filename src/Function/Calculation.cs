@@ -17,8 +17,7 @@ namespace Quadri_Grasshopper_Connector
         public static string RHINOTAG { get; set; } = CommonAttributes.RhinoTag;
         public static Task GetRhinoTasksTree()
         {
-            var tempTask = TaskConnectionManager.GetGeneralDesignTasks(CommonAttributes.RhinoTag, false);
-            return tempTask;
+            return TaskConnectionManager.GetGeneralDesignTasks(CommonAttributes.RhinoTag, false);
         }
 
         public static Tuple<List<CalcBasisObject>, List<CalcBasisObject>, List<CalcBasisObject>> GetAndSortTaskFeaturesFromTask(GeneralDesignTask inputCurrentTask, List<string> namePropertyExprList, out List<string> err)
@@ -27,8 +26,6 @@ namespace Quadri_Grasshopper_Connector
             var polygonFeatures = new List<Feature>();
             var extrusionFeatures = new List<Feature>();
             var linestringFeatures = new List<Feature>();
-            var calcBasisObjectLists = new Tuple<List<CalcBasisObject>, List<CalcBasisObject>, List<CalcBasisObject>>(
-                new List<CalcBasisObject>(), new List<CalcBasisObject>(), new List<CalcBasisObject>());
             var surfaceFeatures = new List<CalcBasisObject>();
             var lineFeatures = new List<CalcBasisObject>();
             //Fetch features
@@ -121,10 +118,7 @@ namespace Quadri_Grasshopper_Connector
                 }
             }
             //Sort features
-            List<CalcBasisObject> surfFeats = new List<CalcBasisObject>();
-
-            NTCFeaturePrioritation temp = new NTCFeaturePrioritation(surfaceFeatures);
-            surfFeats = temp.FinalOutputFeatures;
+            List<CalcBasisObject> surfFeats = new NTCFeaturePrioritation(surfaceFeatures).FinalOutputFeatures;
             if (namePropertyExprList.Count > 0)
             {
                 var featsWithAttributes = inputCurrentTask.CalculationBasisQuery.GetResultFeaturesWithAttributesAsStrings();
@@ -144,8 +138,7 @@ namespace Quadri_Grasshopper_Connector
                 }
             }
             var tasks = GetCalcBasisTasks(inputCurrentTask);
-            calcBasisObjectLists = new Tuple<List<CalcBasisObject>, List<CalcBasisObject>, List<CalcBasisObject>>(lineFeatures, surfFeats, tasks);
-            return calcBasisObjectLists;
+            return new Tuple<List<CalcBasisObject>, List<CalcBasisObject>, List<CalcBasisObject>>(lineFeatures, surfFeats, tasks);
         }
 
         private static void AddNeededAttributesToFeatures(List<CalcBasisObject> targetFeatures, FeatureSet featuresWithAttributes, string propertyNameExpr)
@@ -198,10 +191,9 @@ namespace Quadri_Grasshopper_Connector
         public static void GetLeafTasks(Task taskTree, ref Dictionary<string, KeyValuePair<string, Task>> leafTasks,
             ref string inputLeafPath)
         {
-            var tempLeafTasks = new Dictionary<string, KeyValuePair<string, Task>>();
             if (leafTasks == null)
             {
-                throw new ArgumentNullException(nameof(tempLeafTasks));
+                throw new ArgumentNullException(nameof(leafTasks));
             }
 
             foreach (var child in taskTree.ChildTasks)
@@ -227,8 +219,7 @@ namespace Quadri_Grasshopper_Connector
             ref QuadriDesignTask inputTask, out string errorTop)
         {
             errorTop = "";
-            var tempFeatures = new List<Feature>();
-            tempFeatures = CreateInputFeatures(inputList, inputTask, out string firstError);
+            var tempFeatures = CreateInputFeatures(inputList, inputTask, out string firstError);
             errorTop += "Create input features message: " + firstError + ".\n";
             if (!InsertFeaturesInTask(tempFeatures, showConversionRules, inputTask, out string e))
             {
@@ -407,8 +398,7 @@ namespace Quadri_Grasshopper_Connector
                 return null;
             Mesh jointedMesh = new Mesh();
             jointedMesh.Append(meshes);
-            double pi = Math.PI;
-            jointedMesh.Weld(pi);
+            jointedMesh.Weld(Math.PI);
             jointedMesh.Compact();
             jointedMesh.UnifyNormals();
             jointedMesh.RebuildNormals();
@@ -438,8 +428,7 @@ namespace Quadri_Grasshopper_Connector
             
             closedMesh.Vertices.UseDoublePrecisionVertices = true;
             var temp = CreateTinSurfaceFromMesh(closedMesh, currentUnitSystem);
-            var tinSurfECS = new List<NDAPI_Surface>() { temp.GetFeature().Geometry as NDAPI_TinSurface };
-            return tinSurfECS;
+            return new List<NDAPI_Surface>() { temp.GetFeature().Geometry as NDAPI_TinSurface };
         }
         public static QuadriSurface CreateTinSurfaceFromMesh(Mesh inputMesh, UnitSystem currentUnitSystem)
         {
@@ -477,7 +466,7 @@ namespace Quadri_Grasshopper_Connector
 
             // Set bounded surface properties i linestring form
             var boundedSurface = new NDAPI_BoundedSurface();
-            NDAPI_TinSurface temp = new NDAPI_TinSurface();
+            NDAPI_TinSurface temp;
             if (nakedEdges != null)
             {
                 foreach (var edge in nakedEdges)
@@ -748,8 +737,6 @@ namespace Quadri_Grasshopper_Connector
 
             if (NrOfRows * NrOfColumns == NoOfRows)
             {
-                int pointcounter = 0;
-
                 for (int i = 0; i < NrOfRows; i++)
                 {
 
@@ -757,8 +744,6 @@ namespace Quadri_Grasshopper_Connector
                     {
                         Point2d TempPoint = new Point2d(GridSize * j, GridSize * i);
                         OriginalProjectedGridPointList.Add(TempPoint);
-
-                        pointcounter++;
 
                     }
                 }
@@ -841,12 +826,10 @@ namespace Quadri_Grasshopper_Connector
         /// <returns>Cartesian coordinate</returns>
         private static Point3d PlaneRotation(Point2d inputPoint, double radian)
         {
-            double radian1 = radian;
-
             double[][] R = new double[][]
             {
-                new double[] { Math.Cos(radian1), Math.Sin(radian1), 0 },
-                new double[] { -Math.Sin(radian1), Math.Cos(radian1), 0 },
+                new double[] { Math.Cos(radian), Math.Sin(radian), 0 },
+                new double[] { -Math.Sin(radian), Math.Cos(radian), 0 },
                 new double[] { 0, 0, 1 }
             };
 
@@ -855,11 +838,9 @@ namespace Quadri_Grasshopper_Connector
             for (int i = 0; i < 3; i++)
             {
 
-                PointMatRot[i] = (PointMat[0] * (R[i])[0]) + (PointMat[1] * (R[i])[1]) + (PointMat[2] * (R[i])[2]);
+                PointMatRot[i] = (PointMat[0] * R[i][0]) + (PointMat[1] * R[i][1]) + (PointMat[2] * R[i][2]);
             }
-            Point3d test = new Point3d(PointMatRot[0], PointMatRot[1], PointMatRot[2]);
-
-            return test;
+            return new Point3d(PointMatRot[0], PointMatRot[1], PointMatRot[2]);
         }
         
     }

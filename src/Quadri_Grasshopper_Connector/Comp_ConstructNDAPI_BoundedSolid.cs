@@ -98,8 +98,7 @@ namespace Quadri_Grasshopper_Connector
                 return;
             }
 
-            NDAPI_BoundedSolid quadriSolid = new NDAPI_BoundedSolid();
-            if (!Calculation.ConvertClosedMesh(inputMesh, unit, out quadriSolid))
+            if (!Calculation.ConvertClosedMesh(inputMesh, unit, out NDAPI_BoundedSolid quadriSolid))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Failed to convert input brep to closed Quadri Solid.");
                 return;

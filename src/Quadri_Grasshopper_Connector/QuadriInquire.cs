@@ -41,8 +41,7 @@ namespace Quadri_Grasshopper_Connector
                 GeneralDesignTask generalDesignTask = genTask.Value.Value as GeneralDesignTask;
                 if (generalDesignTask != null)
                 {
-                    var i = new KeyValuePair<string, GeneralDesignTask>(genTask.Value.Key, generalDesignTask);
-                    filteredGeneralTasks.Add(genTask.Key, i);
+                    filteredGeneralTasks.Add(genTask.Key, new KeyValuePair<string, GeneralDesignTask>(genTask.Value.Key, generalDesignTask));
                 }
             }
 
@@ -87,10 +86,8 @@ namespace Quadri_Grasshopper_Connector
             outputList = new List<CalcBasisObject>();
 
 
-            Tuple<List<CalcBasisObject>, List<CalcBasisObject>, List<CalcBasisObject>> tuple = new Tuple<List<CalcBasisObject>, List<CalcBasisObject>, List<CalcBasisObject>> (new List<CalcBasisObject>(), new List<CalcBasisObject>(), new List<CalcBasisObject>());
-            List<string> featureError = new List<string>();
             mainError = new List<string>();
-            tuple = Calculation.GetAndSortTaskFeaturesFromTask(inputTask.NTCDesignTask, namePropertyExprList, out featureError);
+            Tuple<List<CalcBasisObject>, List<CalcBasisObject>, List<CalcBasisObject>> tuple = Calculation.GetAndSortTaskFeaturesFromTask(inputTask.NTCDesignTask, namePropertyExprList, out List<string> featureError);
             mainError.AddRange(featureError);
 
             List<CalcBasisObject> result = tuple.Item2;
@@ -131,10 +128,7 @@ namespace Quadri_Grasshopper_Connector
             bool result = true;
 
             outputFeatures = new List<QuadriFeature>();
-            List<Alignment> embeddedAlignments = new List<Alignment>();
-            string alignmentError = "";
-
-            embeddedAlignments = FindAlignmentsAmongCalcTasks(calcTaskList, out alignmentError);
+            List<Alignment> embeddedAlignments = FindAlignmentsAmongCalcTasks(calcTaskList, out string alignmentError);
             if (alignmentError != "")
             {
                 err = err + alignmentError;
@@ -192,13 +186,11 @@ namespace Quadri_Grasshopper_Connector
 
             List<Task> allCollectionsLeafTasks = new List<Task>();
 
-            Version newSDK_226 = new Version();
-            Version NewSDK_160 = new Version();
-            TaskConnectionManager.VersionNumber(out newSDK_226, out NewSDK_160);
+            TaskConnectionManager.VersionNumber(out Version quadriVersion, out _);
 
             GetCollectionLeafTasks(collectionProdControlsTop.ChildTasks, ref allCollectionsLeafTasks);
           
-            GetAlignmentFromCollection(topTasks, allCollectionsLeafTasks, newSDK_226, ref resultList, ref alignmentError);
+            GetAlignmentFromCollection(topTasks, allCollectionsLeafTasks, quadriVersion, ref resultList, ref alignmentError);
             
             return resultList;
         }
