@@ -144,9 +144,9 @@ namespace Quadri_Grasshopper_Connector
         public NTCFeaturePrioritation(List<CalcBasisObject>inputList)
         {
             // Sorts input list for input features, may be extended in the future with conditional logic
-            foreach (CalcBasisObject androgynousFeature in inputList)
+            foreach (CalcBasisObject calcBasisObject in inputList)
             {
-                if (androgynousFeature is QuadriFeature calcBasisInputFeature)        // Check Quadri features for clipping mode keys
+                if (calcBasisObject is QuadriFeature calcBasisInputFeature)        // Check Quadri features for clipping mode keys
                 {
                     switch (calcBasisInputFeature.ClippingMode)
                     {

@@ -141,11 +141,11 @@ namespace Quadri_Grasshopper_Connector
             if (refreshflag)
             {
                 var logList = new List<String>();
-                bool myFlag = false;
+                bool importSucceeded = false;
 
                 try
                 {
-                    myFlag = quadriIq.ImportTaskFeaturesAndAlignments(task, updatedPropertyExprList, out outputlist, out logList);
+                    importSucceeded = quadriIq.ImportTaskFeaturesAndAlignments(task, updatedPropertyExprList, out outputlist, out logList);
                 }
                 catch (Exception e)
                 {
@@ -161,7 +161,7 @@ namespace Quadri_Grasshopper_Connector
                         AddRuntimeMessage(
                           GH_RuntimeMessageLevel.Warning, message);
                     } //for error log messages, add a runtime message only 
-                    if (!myFlag)
+                    if (!importSucceeded)
                     {
                         return;
                     } //if the alignment is missing: cancel feature extraction

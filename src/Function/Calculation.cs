@@ -24,14 +24,14 @@ namespace Quadri_Grasshopper_Connector
         {
             err = new List<string>();
             var polygonFeatures = new List<Feature>();
-            var extrusionFeatures = new List<Feature>();
-            var linestringFeatures = new List<Feature>();
-            var surfaceFeatures = new List<CalcBasisObject>();
-            var lineFeatures = new List<CalcBasisObject>();
+            var lineFeatures = new List<Feature>();
+            var allFeatures = new List<Feature>();
+            var featuresToSort = new List<CalcBasisObject>();
+            var alignmentFeatures = new List<CalcBasisObject>();
             //Fetch features
             try
             {
-                linestringFeatures = inputCurrentTask.GetClippedFeaturesFromInputQuery(Task.ClippingMode.NDAPI_QL_All_CalcBasis);
+                allFeatures = inputCurrentTask.GetClippedFeaturesFromInputQuery(Task.ClippingMode.NDAPI_QL_All_CalcBasis);
             }
             catch (Exception e)
             {
@@ -48,27 +48,27 @@ namespace Quadri_Grasshopper_Connector
             }
             try
             {
-                extrusionFeatures = inputCurrentTask.GetClippedFeaturesFromInputQuery(Task.ClippingMode.NDAPI_QL_Lines_CalcBasis);
+                lineFeatures = inputCurrentTask.GetClippedFeaturesFromInputQuery(Task.ClippingMode.NDAPI_QL_Lines_CalcBasis);
             }
             catch (Exception ex)
             {
                 err.Add($"Warning: Ran into unexpected problem. \nMessage: " + ex.Message);
             }
 
-            if (linestringFeatures != null)
+            if (allFeatures != null)
             {
-                foreach (var linestring in linestringFeatures)
+                foreach (var feature in allFeatures)
                 {
-                    if (linestring.Geometry is NDAPI_MultiGeometry { Geometries.Count: > 0 } multiGeometry)
+                    if (feature.Geometry is NDAPI_MultiGeometry { Geometries.Count: > 0 } multiGeometry)
                     {
                         var tempList = new List<CalcBasisObject>();
                         var errTempBuilder = new StringBuilder();
-                        QuadriMultiGeometry.UnpackMultiGeometry(multiGeometry, linestring, inputCurrentTask,
+                        QuadriMultiGeometry.UnpackMultiGeometry(multiGeometry, feature, inputCurrentTask,
                             Task.ClippingMode.NDAPI_QL_All_CalcBasis, ref tempList, ref errTempBuilder);
-                        var tempSorted = tempList.Where(e => e.QuadriType == QuadriType.ALIGNMENT).ToList();
-                        var tempObj = tempList.Where(e => e.QuadriType != QuadriType.ALIGNMENT).ToList();
-                        surfaceFeatures.AddRange(tempObj);
-                        lineFeatures.AddRange(tempSorted);
+                        var alignments = tempList.Where(e => e.QuadriType == QuadriType.ALIGNMENT).ToList();
+                        var otherFeatures = tempList.Where(e => e.QuadriType != QuadriType.ALIGNMENT).ToList();
+                        featuresToSort.AddRange(otherFeatures);
+                        alignmentFeatures.AddRange(alignments);
                         if (errTempBuilder.Length > 0)
                         {
                             err.Add(errTempBuilder.ToString());
@@ -77,20 +77,20 @@ namespace Quadri_Grasshopper_Connector
                 }
             }
 
-            if (extrusionFeatures != null)
+            if (lineFeatures != null)
             {
-                foreach (var extrusion in extrusionFeatures)
+                foreach (var line in lineFeatures)
                 {
-                    if (extrusion.Geometry is not NDAPI_MultiGeometry multiGeometry || multiGeometry.Geometries.Count == 0)
+                    if (line.Geometry is not NDAPI_MultiGeometry multiGeometry || multiGeometry.Geometries.Count == 0)
                     {
                         err.Add(
-                            $"Warning: Invalid geometry. Feature with id: {extrusion.Id} not imported.");
+                            $"Warning: Invalid geometry. Feature with id: {line.Id} not imported.");
                     }
                     else if (multiGeometry[0] is NDAPI_Polyline polyline)
                     {
-                        var tempfeature = new QuadriFeature(QuadriType.LINE, inputCurrentTask, extrusion,
+                        var tempfeature = new QuadriFeature(QuadriType.LINE, inputCurrentTask, line,
                             polyline, Task.ClippingMode.NDAPI_QL_Lines_CalcBasis);
-                        surfaceFeatures.Add(tempfeature);
+                        featuresToSort.Add(tempfeature);
 
                     }
                 }
@@ -105,40 +105,40 @@ namespace Quadri_Grasshopper_Connector
                         {
                             var tempfeature = new QuadriFeature(QuadriType.SURFACE, inputCurrentTask, polygon, tinSurface,
                                 Task.ClippingMode.NDAPI_QL_Surfaces_CalcBasis);
-                            surfaceFeatures.Add(tempfeature);
+                            featuresToSort.Add(tempfeature);
                         }
                         else if (multiGeometry[0] is NDAPI_Polyline polyline)
                         {
                             var tempfeature = new QuadriFeature(QuadriType.POINT, inputCurrentTask, polygon, polyline,
                                 Task.ClippingMode.NDAPI_QL_Surfaces_CalcBasis);
-                            surfaceFeatures.Add(tempfeature);
+                            featuresToSort.Add(tempfeature);
                         }
 
                     }
                 }
             }
             //Sort features
-            List<CalcBasisObject> surfFeats = new NTCFeaturePrioritation(surfaceFeatures).FinalOutputFeatures;
+            List<CalcBasisObject> sortedFeatures = new NTCFeaturePrioritation(featuresToSort).FinalOutputFeatures;
             if (namePropertyExprList.Count > 0)
             {
                 var featsWithAttributes = inputCurrentTask.CalculationBasisQuery.GetResultFeaturesWithAttributesAsStrings();
-                if (lineFeatures.Count > 0)
+                if (alignmentFeatures.Count > 0)
                 {
                     foreach (var name in namePropertyExprList)
                     {
-                        AddNeededAttributesToFeatures(lineFeatures, featsWithAttributes, name);
+                        AddNeededAttributesToFeatures(alignmentFeatures, featsWithAttributes, name);
                     }
                 }
-                if (surfFeats.Count > 0)
+                if (sortedFeatures.Count > 0)
                 {
                     foreach (var name in namePropertyExprList)
                     {
-                        AddNeededAttributesToFeatures(surfFeats, featsWithAttributes, name);
+                        AddNeededAttributesToFeatures(sortedFeatures, featsWithAttributes, name);
                     }
                 }
             }
             var tasks = GetCalcBasisTasks(inputCurrentTask);
-            return new Tuple<List<CalcBasisObject>, List<CalcBasisObject>, List<CalcBasisObject>>(lineFeatures, surfFeats, tasks);
+            return new Tuple<List<CalcBasisObject>, List<CalcBasisObject>, List<CalcBasisObject>>(alignmentFeatures, sortedFeatures, tasks);
         }
 
         private static void AddNeededAttributesToFeatures(List<CalcBasisObject> targetFeatures, FeatureSet featuresWithAttributes, string propertyNameExpr)
@@ -253,9 +253,9 @@ namespace Quadri_Grasshopper_Connector
             // Only handle textures when the installed version supports them
             if (TextureHandlingVersionCheck())
             {
-                var hasTexturesSuccess = HandleTextures(inputTask, textureList, out string e);
+                var textureFeatures = HandleTextures(inputTask, textureList, out string e);
                 error += e + "\n";
-                outputList.AddRange(hasTexturesSuccess);
+                outputList.AddRange(textureFeatures);
             }
 
             return outputList;
@@ -727,7 +727,7 @@ namespace Quadri_Grasshopper_Connector
         public static Mesh GetGridCoordinates(NDAPI_GridSurface inputGridSurface, UnitSystem currentUnitSystem)
         {
             List<Point2d> OriginalProjectedGridPointList = new List<Point2d>(); // Men kräver kolumner och rader
-            int NoOfRows = inputGridSurface.GridValues.Count;
+            int NoOfGridValues = inputGridSurface.GridValues.Count;
             int NrOfRows = inputGridSurface.NumberOfRows;
             int NrOfColumns = inputGridSurface.NumberOfColumns;
             // Koordinat fr nedre vnstra hrn i gridplanet
@@ -735,7 +735,7 @@ namespace Quadri_Grasshopper_Connector
             Point3d ReferencePoint = new Point3d(inputGridSurface.LowleftCorner.X, inputGridSurface.LowleftCorner.Y, 0);
 
 
-            if (NrOfRows * NrOfColumns == NoOfRows)
+            if (NrOfRows * NrOfColumns == NoOfGridValues)
             {
                 for (int i = 0; i < NrOfRows; i++)
                 {
@@ -749,11 +749,11 @@ namespace Quadri_Grasshopper_Connector
                 }
 
             }
-            var yAxis = new Vector3d(1, 0, 0);
+            var xAxis = new Vector3d(1, 0, 0);
             Vector3d DirVector = new Vector3d(inputGridSurface.DirectionVerter.X, inputGridSurface.DirectionVerter.Y, 0);
 
             var GridPointRefList = new List<NDAPI_Point>();
-            double rotationAngle = Vector3d.VectorAngle(yAxis, DirVector) * (DirVector.Y > 0 ? -1 : 1);
+            double rotationAngle = Vector3d.VectorAngle(xAxis, DirVector) * (DirVector.Y > 0 ? -1 : 1);
 
             if (rotationAngle != RhinoMath.UnsetValue)
             {

@@ -70,21 +70,21 @@ namespace Quadri_Grasshopper_Connector
             {
                 if (brep.IsSolid)
                 {
-                    Mesh meted = Calculation.MeshFromBrep(brep, MeshingParameters.FastRenderMesh);
+                    Mesh meshFromBrep = Calculation.MeshFromBrep(brep, MeshingParameters.FastRenderMesh);
 
-                    if (meted == null)
+                    if (meshFromBrep == null)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Failed to create a mesh from the input brep.");
                         return;
                     }
 
-                    if (!meted.IsClosed)
+                    if (!meshFromBrep.IsClosed)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Meshing the input brep did not produce a closed mesh. Check the brep for trimming flaws.");
                         return;
                     }
 
-                    inputMesh = meted;
+                    inputMesh = meshFromBrep;
                 }
                 else
                 {

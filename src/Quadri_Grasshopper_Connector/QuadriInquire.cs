@@ -14,7 +14,7 @@ namespace Quadri_Grasshopper_Connector
             outputList.Clear();
 
             Dictionary<string, KeyValuePair<string, Task>> leafGeneralTasks = new Dictionary<string, KeyValuePair<string, Task>>();
-            string rhinoTopTasksError = "";
+            string leafPath = "";
 
             Task rhinoTopTask;
 
@@ -32,7 +32,7 @@ namespace Quadri_Grasshopper_Connector
                 return false;
             }
 
-            Calculation.GetLeafTasks(rhinoTopTask, ref leafGeneralTasks, ref rhinoTopTasksError);
+            Calculation.GetLeafTasks(rhinoTopTask, ref leafGeneralTasks, ref leafPath);
 
             Dictionary<string, KeyValuePair<string, GeneralDesignTask>> filteredGeneralTasks = new Dictionary<string, KeyValuePair<string, GeneralDesignTask>>();
 
@@ -64,11 +64,11 @@ namespace Quadri_Grasshopper_Connector
 
             if (inputList.Count == 0) return false;
             
-            foreach (var Features in inputList)
+            foreach (var feature in inputList)
             {
-                if (Features.QuadriType  == inputType)
+                if (feature.QuadriType  == inputType)
                 {
-                    tempList.Add(Features);
+                    tempList.Add(feature);
                 }
             }
 

@@ -76,8 +76,8 @@ namespace Quadri_Grasshopper_Connector
         public bool PopulateComboboxWithTasks()
         {
             internalComboBox.Items.Clear();
-            var theDict = new Dictionary<string, KeyValuePair<string, Task>>();
-            string message = "";
+            var leafTasks = new Dictionary<string, KeyValuePair<string, Task>>();
+            string leafPath = "";
             Task? rootTask;
             try
             {
@@ -92,8 +92,8 @@ namespace Quadri_Grasshopper_Connector
             {
                 return false;
             }
-            Calculation.GetLeafTasks(rootTask, ref theDict, ref message);
-            List<KeyValuePair<string, KeyValuePair<string, Task>>> taskList = theDict.ToList();
+            Calculation.GetLeafTasks(rootTask, ref leafTasks, ref leafPath);
+            List<KeyValuePair<string, KeyValuePair<string, Task>>> taskList = leafTasks.ToList();
             taskList.Sort((pair1, pair2) => pair1.Value.Value.Name.CompareTo(pair2.Value.Value.Name));
             foreach (var kvp in taskList)
             {

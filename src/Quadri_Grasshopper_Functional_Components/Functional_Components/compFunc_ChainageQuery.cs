@@ -34,7 +34,7 @@ namespace Quadri_Grasshopper_Connector
         public override GH_Exposure Exposure { get { return GH_Exposure.primary; } }
 
         private bool CheckInputChainage(double inputChainage, List<KeyValuePair<double, Point3d>> inputGeometry) {
-            if (inputGeometry.TrueForAll(asdf => inputChainage > asdf.Key) || inputGeometry.TrueForAll(asdf => inputChainage < asdf.Key)) {
+            if (inputGeometry.TrueForAll(pair => inputChainage > pair.Key) || inputGeometry.TrueForAll(pair => inputChainage < pair.Key)) {
                 return false;
             }
             return true;

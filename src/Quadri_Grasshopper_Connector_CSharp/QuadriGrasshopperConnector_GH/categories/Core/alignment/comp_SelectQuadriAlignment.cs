@@ -108,26 +108,26 @@ namespace Quadri_Grasshopper_Connector
 
                 foreach (Vianova.Novapoint.Service.HorizontalAlignmentElement horElem in horizontalElements)
                 {
-                    QuadriHorizontalElement quadriHorizEleme = new QuadriHorizontalElement(horElem);
-                    quadriHorizEleme.ConvertHElementFromMeter(currentUnitSystem);
-                    outputHorElements.Add(quadriHorizEleme.ToString());
-                    quadriHorizEleme.ConvertHElementToMeter(currentUnitSystem);
+                    QuadriHorizontalElement quadriHorizontalElement = new QuadriHorizontalElement(horElem);
+                    quadriHorizontalElement.ConvertElementFromMeter(currentUnitSystem);
+                    outputHorElements.Add(quadriHorizontalElement.ToString());
+                    quadriHorizontalElement.ConvertElementToMeter(currentUnitSystem);
                 }
 
                 foreach (Vianova.Novapoint.Service.VerticalAlignmentElement verElem in verticalElements)
                 {
-                    QuadriVerticalElement quadriVerticalEleme = new QuadriVerticalElement(verElem);
-                    quadriVerticalEleme.ConvertHElementFromMeter(currentUnitSystem);
-                    outputVertElements.Add(quadriVerticalEleme.ToString());
-                    quadriVerticalEleme.ConvertHElementToMeter(currentUnitSystem);
+                    QuadriVerticalElement quadriVerticalElement = new QuadriVerticalElement(verElem);
+                    quadriVerticalElement.ConvertElementFromMeter(currentUnitSystem);
+                    outputVertElements.Add(quadriVerticalElement.ToString());
+                    quadriVerticalElement.ConvertElementToMeter(currentUnitSystem);
                 }
 
                 foreach (Vianova.Novapoint.Service.VerticalAlignmentPIElement verPIElem in verticalPIElements)
                 {
-                    QuadriVerticalPIElement quadriVerticalPIEleme = new QuadriVerticalPIElement(verPIElem);
-                    quadriVerticalPIEleme.ConvertHElementFromMeter(currentUnitSystem);
-                    outputVertPIElements.Add(quadriVerticalPIEleme.ToString());
-                    quadriVerticalPIEleme.ConvertHElementToMeter(currentUnitSystem);
+                    QuadriVerticalPIElement quadriVerticalPIElement = new QuadriVerticalPIElement(verPIElem);
+                    quadriVerticalPIElement.ConvertElementFromMeter(currentUnitSystem);
+                    outputVertPIElements.Add(quadriVerticalPIElement.ToString());
+                    quadriVerticalPIElement.ConvertElementToMeter(currentUnitSystem);
                 }
             }
 			
@@ -188,7 +188,7 @@ namespace Quadri_Grasshopper_Connector
                     + Math.Round(horizontalElement.StartY, 3).ToString() + ";"
                     + Math.Round(horizontalElement.EndY, 3).ToString();
             }
-            public void ConvertHElementToMeter(UnitSystem inputSystem)
+            public void ConvertElementToMeter(UnitSystem inputSystem)
             {
                 double FromRadiusD = UnitConverter.ScaleNumberToMeter(horizontalElement.FromRadius, inputSystem);
                 double ToRadiusD = UnitConverter.ScaleNumberToMeter(horizontalElement.ToRadius, inputSystem);
@@ -208,7 +208,7 @@ namespace Quadri_Grasshopper_Connector
                 horizontalElement.StartY = StartYD;
                 horizontalElement.EndY = EndYD;
             }
-            public void ConvertHElementFromMeter(UnitSystem inputSystem)
+            public void ConvertElementFromMeter(UnitSystem inputSystem)
             {
                 double FromRadiusD = UnitConverter.ScaleNumberFromMeter(horizontalElement.FromRadius, inputSystem);
                 double ToRadiusD = UnitConverter.ScaleNumberFromMeter(horizontalElement.ToRadius, inputSystem);
@@ -248,7 +248,7 @@ namespace Quadri_Grasshopper_Connector
                     + Math.Round(verticalElement.EndElevation, 3).ToString() + ";"
                     + Math.Round(verticalElement.StartGradient, 3).ToString();
             }
-            public void ConvertHElementToMeter(UnitSystem inputSystem)
+            public void ConvertElementToMeter(UnitSystem inputSystem)
             {
                 double StartStationD = UnitConverter.ScaleNumberToMeter(verticalElement.StartStation, inputSystem);
                 double EndStationD = UnitConverter.ScaleNumberToMeter(verticalElement.EndStation, inputSystem);
@@ -260,7 +260,7 @@ namespace Quadri_Grasshopper_Connector
                 verticalElement.StartElevation = StartElevationD;
                 verticalElement.EndElevation = EndElevationD;
             }
-            public void ConvertHElementFromMeter(UnitSystem inputSystem)
+            public void ConvertElementFromMeter(UnitSystem inputSystem)
             {
                 double StartStationD = UnitConverter.ScaleNumberFromMeter(verticalElement.StartStation, inputSystem);
                 double EndStationD = UnitConverter.ScaleNumberFromMeter(verticalElement.EndStation, inputSystem);
@@ -287,7 +287,7 @@ namespace Quadri_Grasshopper_Connector
                     + Math.Round(verticalPIElement.Height, 3).ToString() + ";"
                     + Math.Round(verticalPIElement.Radius, 3).ToString();
             }
-            public void ConvertHElementToMeter(UnitSystem inputSystem)
+            public void ConvertElementToMeter(UnitSystem inputSystem)
             {
                 double StationD = UnitConverter.ScaleNumberToMeter(verticalPIElement.Station, inputSystem);
                 double HeightD = UnitConverter.ScaleNumberToMeter(verticalPIElement.Height, inputSystem);
@@ -297,7 +297,7 @@ namespace Quadri_Grasshopper_Connector
                 verticalPIElement.Height = HeightD;
                 verticalPIElement.Radius = RadiusD;
             }
-            public void ConvertHElementFromMeter(UnitSystem inputSystem)
+            public void ConvertElementFromMeter(UnitSystem inputSystem)
             {
                 double StationD = UnitConverter.ScaleNumberFromMeter(verticalPIElement.Station, inputSystem);
                 double HeightD = UnitConverter.ScaleNumberFromMeter(verticalPIElement.Height, inputSystem);

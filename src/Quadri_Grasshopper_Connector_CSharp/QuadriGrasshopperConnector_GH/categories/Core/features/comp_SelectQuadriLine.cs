@@ -58,8 +58,8 @@ namespace Quadri_Grasshopper_Connector
             // Reset
             outputPointList.Clear();
 
-            UnitSystem unitSytem = UnitConverter.GetCurrentUnitSystem();
-            outputPointList = GetPolylineVerticesIfQuadriLine(quadriFeature, unitSytem);
+            UnitSystem unitSystem = UnitConverter.GetCurrentUnitSystem();
+            outputPointList = GetPolylineVerticesIfQuadriLine(quadriFeature, unitSystem);
 
             DA.SetDataList(0, outputPointList);
         }

@@ -55,8 +55,8 @@ namespace Quadri_Grasshopper_Connector
                 return;
             }
 
-            UnitSystem unitSytem = UnitConverter.GetCurrentUnitSystem();
-            outputPoint = GetPointFromPoint(quadriFeature, unitSytem);
+            UnitSystem unitSystem = UnitConverter.GetCurrentUnitSystem();
+            outputPoint = GetPointFromPoint(quadriFeature, unitSystem);
             DA.SetData(0, outputPoint);
         }
 

@@ -56,8 +56,8 @@ namespace Quadri_Grasshopper_Connector
             TaskConnectionManager.VersionNumberCheckFlag(false);
             // Set Output
 
-            UnitSystem unitSytem = UnitConverter.GetCurrentUnitSystem();
-            outputMesh = Calculation.GetMeshFromOpenSolidFeature(quadriFeature, unitSytem);  // Method located in "Calc.cs"
+            UnitSystem unitSystem = UnitConverter.GetCurrentUnitSystem();
+            outputMesh = Calculation.GetMeshFromOpenSolidFeature(quadriFeature, unitSystem);  // Method located in "Calc.cs"
             DA.SetData(0, outputMesh);
         }
 
