@@ -165,7 +165,7 @@ namespace Quadri_Grasshopper_Connector
                             break;
                     }
                 }
-            };
+            }
 
             SortInput();                // Sort input method
             SetFinalOutput();           // Sets final output

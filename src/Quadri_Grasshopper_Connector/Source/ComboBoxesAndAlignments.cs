@@ -78,7 +78,7 @@ namespace Quadri_Grasshopper_Connector
             internalComboBox.Items.Clear();
             var leafTasks = new Dictionary<string, KeyValuePair<string, Task>>();
             string leafPath = "";
-            Task? rootTask;
+            Task rootTask;
             try
             {
                 rootTask = Calculation.GetRhinoTasksTree();

@@ -14,7 +14,6 @@ namespace Quadri_Grasshopper_Connector
 {
     public class comp_SelectQuadriAlignment : GH_Component
     {
-        // Instance Fields
         private GH_ObjectWrapper inputObject;
         private double chordheight = 0.001;
 
@@ -28,9 +27,7 @@ namespace Quadri_Grasshopper_Connector
         private List<string> outputVertPIElements = new List<string>();
         private List<string> outputHorElements = new List<string>();
 
-        // Constructors
         public comp_SelectQuadriAlignment(): base(strComp.AlignmentSelector, strComp.AlignmentSelector, strComp.AlignmentSelector_desc, GH_menu.Category_Quadri, GH_menu.SubCategory_Features) { }
-        // Methods
         public override GH_Exposure Exposure { get => GH_Exposure.secondary; }
 
 
@@ -162,7 +159,6 @@ namespace Quadri_Grasshopper_Connector
             DA.SetDataList(5, outputVertPIElements);
         }
 
-        // Properties
         protected override System.Drawing.Bitmap Icon => Properties.Resources.Quadri_Alignment_Selector2_24x24;
 
         public override Guid ComponentGuid => new Guid("db33a38b-3235-4ea0-ad89-ca84a23d7fba");

@@ -16,13 +16,10 @@ namespace Quadri_Grasshopper_Connector
 {
     public class comp_SelectQuadriLine : GH_Component
     {
-        // Instance Fields
         private GH_ObjectWrapper inputObject;
         private List<Point3d> outputPointList = new List<Point3d>();
 
-        // Constructors
         public comp_SelectQuadriLine() : base(strComp.LineSelector, strComp.LineSelector, strComp.LineSelector_desc, GH_menu.Category_Quadri, GH_menu.SubCategory_Features) { }
-        // Methods
         public override GH_Exposure Exposure => GH_Exposure.secondary;
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
@@ -91,7 +88,6 @@ namespace Quadri_Grasshopper_Connector
             }
             return pointList;
         }
-        // Properties
         protected override System.Drawing.Bitmap Icon => Properties.Resources.Quadri_Line_Selector_24x24;
 
         public override Guid ComponentGuid => new Guid("d4b1c0f3-a0e3-4dc8-ba68-d31d89452f9d");

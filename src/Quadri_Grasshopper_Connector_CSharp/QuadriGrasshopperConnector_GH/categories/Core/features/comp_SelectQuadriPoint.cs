@@ -14,13 +14,10 @@ namespace Quadri_Grasshopper_Connector
 {
     public class comp_SelectQuadriPoint : GH_Component
     {
-        // Instance Fields
         private GH_ObjectWrapper inputObject;
         private Point3d outputPoint;
 
-        // Constructors
         public comp_SelectQuadriPoint() : base(strComp.PointSelector, strComp.PointSelector, strComp.PointSelector_desc, GH_menu.Category_Quadri, GH_menu.SubCategory_Features) { }
-        // Methods
         public override GH_Exposure Exposure { get => GH_Exposure.tertiary; }
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
@@ -74,7 +71,6 @@ namespace Quadri_Grasshopper_Connector
             return pointToReturn;
         }
 
-        // Properties
         protected override System.Drawing.Bitmap Icon => Properties.Resources.Quadri_Point_Selector_24x24;
 
         public override Guid ComponentGuid => new Guid("3143b323-96df-4273-b808-6680793056b3");

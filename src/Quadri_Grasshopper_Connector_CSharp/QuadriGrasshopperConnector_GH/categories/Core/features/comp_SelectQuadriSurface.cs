@@ -14,13 +14,10 @@ namespace Quadri_Grasshopper_Connector
 {
     public class comp_SelectQuadriSurface : GH_Component
     {
-        // Instance Fields
         private GH_ObjectWrapper inputObject;
         private Mesh outputMesh = new Mesh();
 
-        // Constructors
         public comp_SelectQuadriSurface() : base(strComp.SurfaceSelector, strComp.SurfaceSelector, strComp.SurfaceSelector_desc, GH_menu.Category_Quadri, GH_menu.SubCategory_Features) { }
-        // Methods
         public override GH_Exposure Exposure { get => GH_Exposure.tertiary; }
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
@@ -57,11 +54,10 @@ namespace Quadri_Grasshopper_Connector
             // Set Output
 
             UnitSystem unitSystem = UnitConverter.GetCurrentUnitSystem();
-            outputMesh = Calculation.GetMeshFromOpenSolidFeature(quadriFeature, unitSystem);  // Method located in "Calc.cs"
+            outputMesh = Calculation.GetMeshFromOpenSolidFeature(quadriFeature, unitSystem);  // Method located in "Calculation.cs"
             DA.SetData(0, outputMesh);
         }
 
-        // Properties
         protected override Bitmap Icon => Properties.Resources.Quadri_Surface_Selector_24x24;
 
         public override Guid ComponentGuid => new Guid("3176b4cc-6f67-4320-a1e5-ae5239a41668");

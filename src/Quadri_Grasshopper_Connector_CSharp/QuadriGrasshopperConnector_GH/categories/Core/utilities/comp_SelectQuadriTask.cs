@@ -12,15 +12,12 @@ namespace Quadri_Grasshopper_Connector
 {
     public class comp_SelectQuadriTask : GH_Component
     {
-        // Instance Fields
         private QuadriInquire taskInq = new QuadriInquire();
         private QuadriTemplateImporter templateImporter;
         private bool _taskToggle;
         private List<QuadriDesignTask> TaskList = new List<QuadriDesignTask>();
 
-        // Constructors
         public comp_SelectQuadriTask() : base(strComp.DesignTaskSelector, strComp.DesignTaskSelector, strComp.DesignTaskSelector_desc, GH_menu.Category_Quadri, GH_menu.SubCategory_Features) { }
-        // Methods
         public override GH_Exposure Exposure => GH_Exposure.primary;
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
@@ -67,7 +64,6 @@ namespace Quadri_Grasshopper_Connector
             Menu_AppendItem(menu, "Update Design Task list and contents.", (_, __) => ExpireSolution(true));
         }
 
-        // Properties
         protected override Bitmap Icon => Properties.Resources.Quadri_Design_Task_Selector_24x24;
 
         public override Guid ComponentGuid => new Guid("216cdc2e-2d6a-4830-a6e2-36be1d6ba75a");
