@@ -50,8 +50,7 @@ namespace Quadri_Grasshopper_Connector
 
             foreach (Point3d p in inputPoints)
             {
-                NDAPI_Point NDAPI_p = UnitConverter.ConvertPointToMeter(p, unit);
-                outputMultipoint.AddGeometry(NDAPI_p);
+                outputMultipoint.AddGeometry(UnitConverter.ConvertPointToMeter(p, unit));
             }
 
             QuadriMultiPoint output = new QuadriMultiPoint(outputMultipoint);

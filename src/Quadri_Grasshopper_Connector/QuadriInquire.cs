@@ -51,7 +51,6 @@ namespace Quadri_Grasshopper_Connector
 
             foreach (var pair in list)
             {
-                ComboBoxItem item = new ComboBoxItem(pair.Value.Key, pair.Value.Value);
                 outputList.Add(new QuadriDesignTask(pair.Value.Value));
             }
 

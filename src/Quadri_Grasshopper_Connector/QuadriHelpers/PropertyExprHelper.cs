@@ -55,9 +55,7 @@ namespace Quadri_Grasshopper_Connector
                 match =>
                 {
                     var nameStr = match.Groups[1].Value;
-                    string idStr = "";
-
-                    if (attributeNameIdDict.TryGetValue(nameStr, out idStr))
+                    if (attributeNameIdDict.TryGetValue(nameStr, out string idStr))
                     {
                         string postStr = match.Value.Substring(nameStr.Length);
                         return idStr + postStr;
@@ -73,9 +71,7 @@ namespace Quadri_Grasshopper_Connector
                 match =>
                 {
                     var idStr = match.Groups[1].Value;
-                    string nameStr = "";
-
-                    if (attributeIdNameDict.TryGetValue(idStr, out nameStr))
+                    if (attributeIdNameDict.TryGetValue(idStr, out string nameStr))
                     {
                         string postStr = match.Value.Substring(idStr.Length);
                         return nameStr + postStr;

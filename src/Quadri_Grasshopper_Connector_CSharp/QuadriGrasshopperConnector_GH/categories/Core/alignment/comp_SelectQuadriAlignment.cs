@@ -186,43 +186,25 @@ namespace Quadri_Grasshopper_Connector
             }
             public void ConvertElementToMeter(UnitSystem inputSystem)
             {
-                double FromRadiusD = UnitConverter.ScaleNumberToMeter(horizontalElement.FromRadius, inputSystem);
-                double ToRadiusD = UnitConverter.ScaleNumberToMeter(horizontalElement.ToRadius, inputSystem);
-                double FromStationD = UnitConverter.ScaleNumberToMeter(horizontalElement.FromStation, inputSystem);
-                double ToStationD = UnitConverter.ScaleNumberToMeter(horizontalElement.ToStation, inputSystem);
-                double StartXD = UnitConverter.ScaleNumberToMeter(horizontalElement.StartX, inputSystem);
-                double EndXD = UnitConverter.ScaleNumberToMeter(horizontalElement.EndX, inputSystem);
-                double StartYD = UnitConverter.ScaleNumberToMeter(horizontalElement.StartY, inputSystem);
-                double EndYD = UnitConverter.ScaleNumberToMeter(horizontalElement.EndY, inputSystem);
-
-                horizontalElement.FromRadius = FromRadiusD;
-                horizontalElement.ToRadius = ToRadiusD;
-                horizontalElement.FromStation = FromStationD;
-                horizontalElement.ToStation = ToStationD;
-                horizontalElement.StartX = StartXD;
-                horizontalElement.EndX = EndXD;
-                horizontalElement.StartY = StartYD;
-                horizontalElement.EndY = EndYD;
+                horizontalElement.FromRadius = UnitConverter.ScaleNumberToMeter(horizontalElement.FromRadius, inputSystem);
+                horizontalElement.ToRadius = UnitConverter.ScaleNumberToMeter(horizontalElement.ToRadius, inputSystem);
+                horizontalElement.FromStation = UnitConverter.ScaleNumberToMeter(horizontalElement.FromStation, inputSystem);
+                horizontalElement.ToStation = UnitConverter.ScaleNumberToMeter(horizontalElement.ToStation, inputSystem);
+                horizontalElement.StartX = UnitConverter.ScaleNumberToMeter(horizontalElement.StartX, inputSystem);
+                horizontalElement.EndX = UnitConverter.ScaleNumberToMeter(horizontalElement.EndX, inputSystem);
+                horizontalElement.StartY = UnitConverter.ScaleNumberToMeter(horizontalElement.StartY, inputSystem);
+                horizontalElement.EndY = UnitConverter.ScaleNumberToMeter(horizontalElement.EndY, inputSystem);
             }
             public void ConvertElementFromMeter(UnitSystem inputSystem)
             {
-                double FromRadiusD = UnitConverter.ScaleNumberFromMeter(horizontalElement.FromRadius, inputSystem);
-                double ToRadiusD = UnitConverter.ScaleNumberFromMeter(horizontalElement.ToRadius, inputSystem);
-                double FromStationD = UnitConverter.ScaleNumberFromMeter(horizontalElement.FromStation, inputSystem);
-                double ToStationD = UnitConverter.ScaleNumberFromMeter(horizontalElement.ToStation, inputSystem);
-                double StartXD = UnitConverter.ScaleNumberFromMeter(horizontalElement.StartX, inputSystem);
-                double EndXD = UnitConverter.ScaleNumberFromMeter(horizontalElement.EndX, inputSystem);
-                double StartYD = UnitConverter.ScaleNumberFromMeter(horizontalElement.StartY, inputSystem);
-                double EndYD = UnitConverter.ScaleNumberFromMeter(horizontalElement.EndY, inputSystem);
-
-                horizontalElement.FromRadius = FromRadiusD;
-                horizontalElement.ToRadius = ToRadiusD;
-                horizontalElement.FromStation = FromStationD;
-                horizontalElement.ToStation = ToStationD;
-                horizontalElement.StartX = StartXD;
-                horizontalElement.EndX = EndXD;
-                horizontalElement.StartY = StartYD;
-                horizontalElement.EndY = EndYD;
+                horizontalElement.FromRadius = UnitConverter.ScaleNumberFromMeter(horizontalElement.FromRadius, inputSystem);
+                horizontalElement.ToRadius = UnitConverter.ScaleNumberFromMeter(horizontalElement.ToRadius, inputSystem);
+                horizontalElement.FromStation = UnitConverter.ScaleNumberFromMeter(horizontalElement.FromStation, inputSystem);
+                horizontalElement.ToStation = UnitConverter.ScaleNumberFromMeter(horizontalElement.ToStation, inputSystem);
+                horizontalElement.StartX = UnitConverter.ScaleNumberFromMeter(horizontalElement.StartX, inputSystem);
+                horizontalElement.EndX = UnitConverter.ScaleNumberFromMeter(horizontalElement.EndX, inputSystem);
+                horizontalElement.StartY = UnitConverter.ScaleNumberFromMeter(horizontalElement.StartY, inputSystem);
+                horizontalElement.EndY = UnitConverter.ScaleNumberFromMeter(horizontalElement.EndY, inputSystem);
             }
         }
         private class QuadriVerticalElement
@@ -246,27 +228,17 @@ namespace Quadri_Grasshopper_Connector
             }
             public void ConvertElementToMeter(UnitSystem inputSystem)
             {
-                double StartStationD = UnitConverter.ScaleNumberToMeter(verticalElement.StartStation, inputSystem);
-                double EndStationD = UnitConverter.ScaleNumberToMeter(verticalElement.EndStation, inputSystem);
-                double StartElevationD = UnitConverter.ScaleNumberToMeter(verticalElement.StartElevation, inputSystem);
-                double EndElevationD = UnitConverter.ScaleNumberToMeter(verticalElement.EndElevation, inputSystem);
-
-                verticalElement.StartStation = StartStationD;
-                verticalElement.EndStation = EndStationD;
-                verticalElement.StartElevation = StartElevationD;
-                verticalElement.EndElevation = EndElevationD;
+                verticalElement.StartStation = UnitConverter.ScaleNumberToMeter(verticalElement.StartStation, inputSystem);
+                verticalElement.EndStation = UnitConverter.ScaleNumberToMeter(verticalElement.EndStation, inputSystem);
+                verticalElement.StartElevation = UnitConverter.ScaleNumberToMeter(verticalElement.StartElevation, inputSystem);
+                verticalElement.EndElevation = UnitConverter.ScaleNumberToMeter(verticalElement.EndElevation, inputSystem);
             }
             public void ConvertElementFromMeter(UnitSystem inputSystem)
             {
-                double StartStationD = UnitConverter.ScaleNumberFromMeter(verticalElement.StartStation, inputSystem);
-                double EndStationD = UnitConverter.ScaleNumberFromMeter(verticalElement.EndStation, inputSystem);
-                double StartElevationD = UnitConverter.ScaleNumberFromMeter(verticalElement.StartElevation, inputSystem);
-                double EndElevationD = UnitConverter.ScaleNumberFromMeter(verticalElement.EndElevation, inputSystem);
-
-                verticalElement.StartStation = StartStationD;
-                verticalElement.EndStation = EndStationD;
-                verticalElement.StartElevation = StartElevationD;
-                verticalElement.EndElevation = EndElevationD;
+                verticalElement.StartStation = UnitConverter.ScaleNumberFromMeter(verticalElement.StartStation, inputSystem);
+                verticalElement.EndStation = UnitConverter.ScaleNumberFromMeter(verticalElement.EndStation, inputSystem);
+                verticalElement.StartElevation = UnitConverter.ScaleNumberFromMeter(verticalElement.StartElevation, inputSystem);
+                verticalElement.EndElevation = UnitConverter.ScaleNumberFromMeter(verticalElement.EndElevation, inputSystem);
             }
         }
         private class QuadriVerticalPIElement
@@ -285,23 +257,15 @@ namespace Quadri_Grasshopper_Connector
             }
             public void ConvertElementToMeter(UnitSystem inputSystem)
             {
-                double StationD = UnitConverter.ScaleNumberToMeter(verticalPIElement.Station, inputSystem);
-                double HeightD = UnitConverter.ScaleNumberToMeter(verticalPIElement.Height, inputSystem);
-                double RadiusD = UnitConverter.ScaleNumberToMeter(verticalPIElement.Radius, inputSystem);
-
-                verticalPIElement.Station = StationD;
-                verticalPIElement.Height = HeightD;
-                verticalPIElement.Radius = RadiusD;
+                verticalPIElement.Station = UnitConverter.ScaleNumberToMeter(verticalPIElement.Station, inputSystem);
+                verticalPIElement.Height = UnitConverter.ScaleNumberToMeter(verticalPIElement.Height, inputSystem);
+                verticalPIElement.Radius = UnitConverter.ScaleNumberToMeter(verticalPIElement.Radius, inputSystem);
             }
             public void ConvertElementFromMeter(UnitSystem inputSystem)
             {
-                double StationD = UnitConverter.ScaleNumberFromMeter(verticalPIElement.Station, inputSystem);
-                double HeightD = UnitConverter.ScaleNumberFromMeter(verticalPIElement.Height, inputSystem);
-                double RadiusD = UnitConverter.ScaleNumberFromMeter(verticalPIElement.Radius, inputSystem);
-
-                verticalPIElement.Station = StationD;
-                verticalPIElement.Height = HeightD;
-                verticalPIElement.Radius = RadiusD;
+                verticalPIElement.Station = UnitConverter.ScaleNumberFromMeter(verticalPIElement.Station, inputSystem);
+                verticalPIElement.Height = UnitConverter.ScaleNumberFromMeter(verticalPIElement.Height, inputSystem);
+                verticalPIElement.Radius = UnitConverter.ScaleNumberFromMeter(verticalPIElement.Radius, inputSystem);
             }
         }
     }
